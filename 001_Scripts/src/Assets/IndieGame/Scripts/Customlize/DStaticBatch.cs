@@ -1,0 +1,34 @@
+using UnityEngine;
+
+public class DStaticBatch : MonoBehaviour
+{
+    void modifyMesh(GameObject go)
+    {
+        MeshFilter mf = go.GetComponent<MeshFilter>();
+
+        if (mf != null)
+        {
+            Mesh mesh = mf.mesh;
+            if (mesh != null)
+            {
+                mesh.colors = null;
+                mesh.normals = null;
+            }
+        }
+
+        for (int i = 0; i < go.transform.childCount; ++i)
+        {
+            modifyMesh(go.transform.GetChild(i).gameObject);
+        }
+    }
+
+
+  
+    void Start()
+    {
+        modifyMesh(gameObject);
+        StaticBatchingUtility.Combine(this.gameObject);
+
+        Resources.UnloadUnusedAssets();
+    }
+}
