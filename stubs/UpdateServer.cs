@@ -30,18 +30,25 @@ public class UpdateServer : IDisposable
             {
                 return;
             }
-            string file = Path.Combine(mFolder, Uri.UnescapeDataString(context.Request.Url.AbsolutePath).TrimStart('/'));
-            if (File.Exists(file))
+            try
             {
-                byte[] data = File.ReadAllBytes(file);
-                context.Response.ContentLength64 = data.Length;
-                context.Response.OutputStream.Write(data, 0, data.Length);
+                string file = Path.Combine(mFolder, Uri.UnescapeDataString(context.Request.Url.AbsolutePath).TrimStart('/'));
+                if (File.Exists(file))
+                {
+                    byte[] data = File.ReadAllBytes(file);
+                    context.Response.ContentLength64 = data.Length;
+                    context.Response.OutputStream.Write(data, 0, data.Length);
+                }
+                else
+                {
+                    context.Response.StatusCode = 404;
+                }
+                context.Response.Close();
             }
-            else
+            catch (Exception)
             {
-                context.Response.StatusCode = 404;
+                // 客户端已断开
             }
-            context.Response.Close();
         }
     }
 
