@@ -19,7 +19,10 @@ namespace MobileGameDemo
         static bool NeedDragFail = false;
         void Start()
         {
-
+            UIEventListener listener = UIEventListener.Get(gameObject);
+            listener.onPress += RegionOnPress;
+            listener.onDrag += RegionOnDrag;
+            listener.onHover += RegionOnHover;
         }
 
 
