@@ -20,8 +20,15 @@ namespace UnityEngine
     public static class Screen
     {
         public static int sleepTimeout { get; set; }
-        public static int width { get; set; } = 960;
-        public static int height { get; set; } = 640;
+        public static int width
+        {
+            get { return 960; }
+        }
+
+        public static int height
+        {
+            get { return 640; }
+        }
     }
 
     public static class SleepTimeout
