@@ -20,6 +20,7 @@ public static class Program
         using (new UpdateServer(Path.Combine(baseDir, "update-server"), 8765))
         {
             bool finished = false;
+            bool inputEnded = false;
             LauncherScene.Build().mHandleFinish = () => finished = true;
             Dictionary<UILabel, string> printed = new Dictionary<UILabel, string>();
             Stopwatch clock = Stopwatch.StartNew();
@@ -41,7 +42,15 @@ public static class Program
                 if (box != null)
                 {
                     Console.WriteLine("(Enter: 点击按钮)");
-                    Console.ReadLine();
+                    if (Console.ReadLine() == null)
+                    {
+                        // 输入已结束: 第一次仍算回车, 再次遇到时消息框仍在, 不会再有输入, 结束示例
+                        if (inputEnded)
+                        {
+                            break;
+                        }
+                        inputEnded = true;
+                    }
                     LauncherScene.Click(box);
                 }
                 Thread.Sleep(16);
