@@ -297,6 +297,11 @@ public class LauncherTests : IDisposable
         File.WriteAllLines(PublicInfo.ClientUserPersistentDataPath + "/user.cfg", lines);
         ForgetLanguage();
         Assert.Equal("EN", FontTextPropertyMgr.GetLauStr());
+        // 只有键没有文字的一行不中断读取, 其后各行照读
+        byte[] text = Encoding.UTF8.GetBytes("1\tone\n2\n3\tthree\n");
+        Resources.Put("EN/FontText", AssetBundle.CreateFromMemoryImmediate(Bundle("FontText", text)).Load("FontText"));
+        Assert.Null(Str(2));
+        Assert.Equal("three", Str(3));
 
         File.Delete(PublicInfo.ClientUserPersistentDataPath + "/user.cfg");
         ForgetLanguage();

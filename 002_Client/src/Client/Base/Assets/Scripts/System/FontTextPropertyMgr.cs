@@ -62,7 +62,7 @@ public class FontTextPropertyMgr
             {
                 char[] split = { '\t' };
                 string[] items = textTemp.Split(split, System.StringSplitOptions.RemoveEmptyEntries);
-                if (items.Length > 0)
+                if (items.Length > 1)
                 {
                     propertyCfgList[System.Convert.ToUInt32(items[0])] = items[1].Replace("\\n", "\n");
                 }
