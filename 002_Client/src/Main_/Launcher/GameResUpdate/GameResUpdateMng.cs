@@ -169,10 +169,10 @@ namespace GameResUpdate
             mForceUpdateMsgBoxObj.SetActive(false);
 
             mBadConnectObj = GameObject.Find("UI Root").transform.FindChild("BadConnect").gameObject;
-            mBadConnectObj.GetComponent<UILabel>().text = FontTextPropertyMgr.GetStr((uint)4500001);
+            mBadConnectObj.GetComponent<UILabel>().text = FontTextPropertyMgr.GetStr(4500001);
 
-            SetLableWhitShadow(mMsgBoxObj, "Title", "Shadow", FontTextPropertyMgr.GetStr((uint)4500002));
-            SetLableWhitShadow(mMsgBoxObj, mMsgBoxConfirmButtonLebel, "Shadow", FontTextPropertyMgr.GetStr((uint)4500003));
+            SetLableWhitShadow(mMsgBoxObj, "Title", "Shadow", FontTextPropertyMgr.GetStr(4500002));
+            SetLableWhitShadow(mMsgBoxObj, mMsgBoxConfirmButtonLebel, "Shadow", FontTextPropertyMgr.GetStr(4500003));
         }
 
         private void ClearPersistentDataPath()
@@ -306,12 +306,12 @@ namespace GameResUpdate
             if (mRetring == false)
             {
                 mProgreeObj.SetActive(true);
-                SetLableWhitShadow(mProgressPrompt, "Shadow", FontTextPropertyMgr.GetStr((uint)4500004));
+                SetLableWhitShadow(mProgressPrompt, "Shadow", FontTextPropertyMgr.GetStr(4500004));
                 downLoadAssets();
             }
             else
             {
-                SetLableWhitShadow(mProgressPrompt, "Shadow", FontTextPropertyMgr.GetStr((uint)4500005));
+                SetLableWhitShadow(mProgressPrompt, "Shadow", FontTextPropertyMgr.GetStr(4500005));
                 StartCoroutine(SubUpdateResource());
                 mRetring = false;
             }
@@ -342,8 +342,8 @@ namespace GameResUpdate
                     mProgressSlider.value = (float)Prograss / 100.0f;
                     // 完成时更新目前版本信息
                     if(mflag == EUpdateFlag.eUpdateAsset)
-                        SetLableWhitShadow(mCurVersion, "Shadow", FontTextPropertyMgr.GetStr((uint)4500006) + mServerVersionFile.mVersion.ToString());
-                    SetLableWhitShadow(mProgressPrompt, "Shadow", FontTextPropertyMgr.GetStr((uint)4500007));
+                        SetLableWhitShadow(mCurVersion, "Shadow", FontTextPropertyMgr.GetStr(4500006) + mServerVersionFile.mVersion.ToString());
+                    SetLableWhitShadow(mProgressPrompt, "Shadow", FontTextPropertyMgr.GetStr(4500007));
                     mFinishDelayOper = true;
                 }
                 return;
@@ -406,15 +406,15 @@ namespace GameResUpdate
 
                 mRetring = true;
                 mMsgBoxObj.SetActive(true);
-                mMsgBoxObj.transform.FindChild(mMsgBoxMsg).GetComponent<UILabel>().text = FontTextPropertyMgr.GetStr((uint)4500008);
-                SetLableWhitShadow(mMsgBoxObj, mMsgBoxConfirmButtonLebel, "Shadow", FontTextPropertyMgr.GetStr((uint)4500009));
+                mMsgBoxObj.transform.FindChild(mMsgBoxMsg).GetComponent<UILabel>().text = FontTextPropertyMgr.GetStr(4500008);
+                SetLableWhitShadow(mMsgBoxObj, mMsgBoxConfirmButtonLebel, "Shadow", FontTextPropertyMgr.GetStr(4500009));
             }
 
             // 资源下载状态
             switch (mflag)
             {
                 case EUpdateFlag.eNone:
-                    SetLableWhitShadow(mProgressPrompt, "Shadow", FontTextPropertyMgr.GetStr((uint)4500010));
+                    SetLableWhitShadow(mProgressPrompt, "Shadow", FontTextPropertyMgr.GetStr(4500010));
                     break;
                 case EUpdateFlag.eUpdateAsset:
                     {
@@ -442,28 +442,28 @@ namespace GameResUpdate
 
                             mDownPointTimeDelta = 0.0f;
                         }
-                        SetLableWhitShadow(mProgressPrompt, "Shadow", FontTextPropertyMgr.GetStr((uint)4500004) + mPointStr);
+                        SetLableWhitShadow(mProgressPrompt, "Shadow", FontTextPropertyMgr.GetStr(4500004) + mPointStr);
                         mProgressLabel.text = ProgressStr;
                         mProgressSlider.value = (float)Prograss / 100.0f;
                     }
                     break;
                 case EUpdateFlag.eUpdateApk:
-                    SetLableWhitShadow(mProgressPrompt, "Shadow", FontTextPropertyMgr.GetStr((uint)4500011));
+                    SetLableWhitShadow(mProgressPrompt, "Shadow", FontTextPropertyMgr.GetStr(4500011));
                     break;
                 case EUpdateFlag.eDecompressAsset:
-                    SetLableWhitShadow(mProgressPrompt, "Shadow", FontTextPropertyMgr.GetStr((uint)4500012));
+                    SetLableWhitShadow(mProgressPrompt, "Shadow", FontTextPropertyMgr.GetStr(4500012));
                     mProgressLabel.text = DecompressPrograss.ToString() + "%";
                     mProgressSlider.value = (float)DecompressPrograss / 100.0f;
                     break;
             }
 
             if (mDownLoadServerMD5)
-                SetLableWhitShadow(mProgressPrompt, "Shadow", string.Format(FontTextPropertyMgr.GetStr((uint)4500013), (mCurDownLoadAssetProgress * 100.0f).ToString("F1")));
+                SetLableWhitShadow(mProgressPrompt, "Shadow", string.Format(FontTextPropertyMgr.GetStr(4500013), (mCurDownLoadAssetProgress * 100.0f).ToString("F1")));
             if (mDownLoadServerMD5Finish)
-                SetLableWhitShadow(mProgressPrompt, "Shadow", FontTextPropertyMgr.GetStr((uint)4500014));
+                SetLableWhitShadow(mProgressPrompt, "Shadow", FontTextPropertyMgr.GetStr(4500014));
             if (mDownLoadForceUpdateFileState == 1)
             {
-                SetLableWhitShadow(mProgressPrompt, "Shadow", string.Format(FontTextPropertyMgr.GetStr((uint)4500026), (mCurDownLoadAssetProgress * 100.0f).ToString("F1")));
+                SetLableWhitShadow(mProgressPrompt, "Shadow", string.Format(FontTextPropertyMgr.GetStr(4500026), (mCurDownLoadAssetProgress * 100.0f).ToString("F1")));
             }
             else if (mDownLoadForceUpdateFileState == 2)
             {
@@ -473,7 +473,7 @@ namespace GameResUpdate
             mBadConnectObj.SetActive(mContinueDownLoadSameAssetTime > mContinueDownloadFailCount);
             if (mRetring == true)
             {
-                SetLableWhitShadow(mProgressPrompt, "Shadow", FontTextPropertyMgr.GetStr((uint)4500015));
+                SetLableWhitShadow(mProgressPrompt, "Shadow", FontTextPropertyMgr.GetStr(4500015));
                 mProgressLabel.text = "0KB/0KB";
                 mProgressSlider.value = 0.0f;
             }
@@ -577,15 +577,15 @@ namespace GameResUpdate
                     MobileGameDemo.PublicInfo.mIOSFake = 1 == System.Convert.ToInt32(mServerVersionFile.mIOSFake);
                     mVersion = mServerVersionFile.mVersion;
                     mflag = CheckVersion(mLocalVersionFile, mServerVersionFile);
-                    SetLableWhitShadow(mNewestVersion, "Shadow", FontTextPropertyMgr.GetStr((uint)4500016) + mServerVersionFile.mVersion.ToString());
-                    SetLableWhitShadow(mCurVersion, "Shadow", FontTextPropertyMgr.GetStr((uint)4500006) + mLocalVersionFile.mVersion.ToString());
+                    SetLableWhitShadow(mNewestVersion, "Shadow", FontTextPropertyMgr.GetStr(4500016) + mServerVersionFile.mVersion.ToString());
+                    SetLableWhitShadow(mCurVersion, "Shadow", FontTextPropertyMgr.GetStr(4500006) + mLocalVersionFile.mVersion.ToString());
 
                     mCurWWW.Dispose();
                     mCurWWW = null;
 
                     if (mflag == EUpdateFlag.eNotNeedUpdate)
                     {
-                        SetLableWhitShadow(mNewestVersion, "Shadow", FontTextPropertyMgr.GetStr((uint)4500016) + mLocalVersionFile.mVersion.ToString());
+                        SetLableWhitShadow(mNewestVersion, "Shadow", FontTextPropertyMgr.GetStr(4500016) + mLocalVersionFile.mVersion.ToString());
                         mComplete = true;
                     }
                     else if (mflag == EUpdateFlag.eUpdateAsset)
@@ -628,8 +628,8 @@ namespace GameResUpdate
                                     CompareMD5File(mLocalPathMD5, mServerPathMD5, mUpdateAssets, mUpdateAssetsSize, ref mAllNeedDownLoadBytes);
                                     mAllNeedDownLoadCount = mUpdateAssets.Count;
                                     mMsgBoxObj.SetActive(true);
-                                    SetLableWhitShadow(mMsgBoxObj, mMsgBoxConfirmButtonLebel, "Shadow", FontTextPropertyMgr.GetStr((uint)4500003));
-                                    mMsgBoxObj.transform.FindChild(mMsgBoxMsg).GetComponent<UILabel>().text = string.Format(FontTextPropertyMgr.GetStr((uint)4500017), mServerVersionFile.mVersion, GetSizeStr(mAllNeedDownLoadBytes));
+                                    SetLableWhitShadow(mMsgBoxObj, mMsgBoxConfirmButtonLebel, "Shadow", FontTextPropertyMgr.GetStr(4500003));
+                                    mMsgBoxObj.transform.FindChild(mMsgBoxMsg).GetComponent<UILabel>().text = string.Format(FontTextPropertyMgr.GetStr(4500017), mServerVersionFile.mVersion, GetSizeStr(mAllNeedDownLoadBytes));
 
                                     mDownLoadServerMD5Finish = true;
                                 }
@@ -681,15 +681,15 @@ namespace GameResUpdate
             {
                 mForceUpdateOperState = 1;
                 mForceUpdateMsgBoxObj.SetActive(true);
-                mForceUpdateMsgBoxObj.transform.FindChild(mMsgBoxMsg).GetComponent<UILabel>().text = FontTextPropertyMgr.GetStr((uint)4500023);
-                SetLableWhitShadow(mForceUpdateMsgBoxObj, mMsgBoxConfirmButtonLebel, "Shadow", FontTextPropertyMgr.GetStr((uint)4500009));
+                mForceUpdateMsgBoxObj.transform.FindChild(mMsgBoxMsg).GetComponent<UILabel>().text = FontTextPropertyMgr.GetStr(4500023);
+                SetLableWhitShadow(mForceUpdateMsgBoxObj, mMsgBoxConfirmButtonLebel, "Shadow", FontTextPropertyMgr.GetStr(4500009));
             }
             else
             {
                 mForceUpdateOperState = 2;
                 mForceUpdateMsgBoxObj.SetActive(true);
-                mForceUpdateMsgBoxObj.transform.FindChild(mMsgBoxMsg).GetComponent<UILabel>().text = FontTextPropertyMgr.GetStr((uint)4500024);
-                SetLableWhitShadow(mForceUpdateMsgBoxObj, mMsgBoxConfirmButtonLebel, "Shadow", FontTextPropertyMgr.GetStr((uint)4500009));
+                mForceUpdateMsgBoxObj.transform.FindChild(mMsgBoxMsg).GetComponent<UILabel>().text = FontTextPropertyMgr.GetStr(4500024);
+                SetLableWhitShadow(mForceUpdateMsgBoxObj, mMsgBoxConfirmButtonLebel, "Shadow", FontTextPropertyMgr.GetStr(4500009));
             }
         }
 
@@ -698,8 +698,8 @@ namespace GameResUpdate
         {
             if (mForceUpdateOperState == 1)
             {
-                mForceUpdateMsgBoxObj.transform.FindChild(mMsgBoxMsg).GetComponent<UILabel>().text = FontTextPropertyMgr.GetStr((uint)4500025);
-                SetLableWhitShadow(mForceUpdateMsgBoxObj, mMsgBoxConfirmButtonLebel, "Shadow", FontTextPropertyMgr.GetStr((uint)4500009));
+                mForceUpdateMsgBoxObj.transform.FindChild(mMsgBoxMsg).GetComponent<UILabel>().text = FontTextPropertyMgr.GetStr(4500025);
+                SetLableWhitShadow(mForceUpdateMsgBoxObj, mMsgBoxConfirmButtonLebel, "Shadow", FontTextPropertyMgr.GetStr(4500009));
                 Application.OpenURL(mForceUpdateAPKURL);
                 mForceUpdateOperState = 3;  // 防止用户再次点击
             }
@@ -762,9 +762,9 @@ namespace GameResUpdate
                 mComplete = success;
 
                 if (mComplete)
-                    SetLableWhitShadow(mProgressPrompt, "Shadow", FontTextPropertyMgr.GetStr((uint)4500018));
+                    SetLableWhitShadow(mProgressPrompt, "Shadow", FontTextPropertyMgr.GetStr(4500018));
                 else
-                    SetLableWhitShadow(mProgressPrompt, "Shadow", FontTextPropertyMgr.GetStr((uint)4500019));
+                    SetLableWhitShadow(mProgressPrompt, "Shadow", FontTextPropertyMgr.GetStr(4500019));
                 return;
             }
 
@@ -848,8 +848,8 @@ namespace GameResUpdate
 
             GameObject diskFullMessageBox = GameObject.Instantiate(Launcher.GetPrefab(mMsgBoxPrefab)) as GameObject;
             diskFullMessageBox.GetComponent<UIPanel>().depth = 20;
-            diskFullMessageBox.transform.FindChild("Msg").GetComponent<UILabel>().text = FontTextPropertyMgr.GetStr((uint)4500020);
-            SetLableWhitShadow(diskFullMessageBox, mMsgBoxConfirmButtonLebel, "Shadow", FontTextPropertyMgr.GetStr((uint)4500009));
+            diskFullMessageBox.transform.FindChild("Msg").GetComponent<UILabel>().text = FontTextPropertyMgr.GetStr(4500020);
+            SetLableWhitShadow(diskFullMessageBox, mMsgBoxConfirmButtonLebel, "Shadow", FontTextPropertyMgr.GetStr(4500009));
             AddChild(GameObject.Find("UI Root"), diskFullMessageBox);
             UIEventListener uie = UIEventListener.Get(diskFullMessageBox.transform.FindChild(mMsgBoxConfirmButton).gameObject);
             uie.onClick += ExitGame;
@@ -868,8 +868,8 @@ namespace GameResUpdate
 
             GameObject gameErrMessageBox = GameObject.Instantiate(Launcher.GetPrefab(mMsgBoxPrefab)) as GameObject;
             gameErrMessageBox.GetComponent<UIPanel>().depth = 40;
-            gameErrMessageBox.transform.FindChild("Msg").GetComponent<UILabel>().text = FontTextPropertyMgr.GetStr((uint)4500021);
-            SetLableWhitShadow(gameErrMessageBox, mMsgBoxConfirmButtonLebel, "Shadow", FontTextPropertyMgr.GetStr((uint)4500009));
+            gameErrMessageBox.transform.FindChild("Msg").GetComponent<UILabel>().text = FontTextPropertyMgr.GetStr(4500021);
+            SetLableWhitShadow(gameErrMessageBox, mMsgBoxConfirmButtonLebel, "Shadow", FontTextPropertyMgr.GetStr(4500009));
             AddChild(GameObject.Find("UI Root"), gameErrMessageBox);
             UIEventListener uie = UIEventListener.Get(gameErrMessageBox.transform.FindChild(mMsgBoxConfirmButton).gameObject);
             uie.onClick += ExitGame;
