@@ -65,7 +65,7 @@ namespace GameResUpdate
         private int mAllNeedDecompressAssetCount = 0;
         private int mCurrentDecompressAssetCount = 0;
 
-        public GameResUpdateMng.HandleFinish mHandleFinish;
+        public HandleFinish mHandleFinish;
         private bool mFinishDelayOper = false;
         private float mDownPointTimeDelta = 0.0f;
         private string mPointStr = (".  ");
@@ -265,7 +265,7 @@ namespace GameResUpdate
                     return 100;
                 }
                 
-                return mAllNeedDownLoadBytes == 0 ? 0 : (int)(((float)(mCurrentDownLoadBytes + mCurDownLoadAssetBytes * mCurDownLoadAssetProgress) / mAllNeedDownLoadBytes) * 100);
+                return mAllNeedDownLoadBytes == 0 ? 0 : (int)(((mCurrentDownLoadBytes + mCurDownLoadAssetBytes * mCurDownLoadAssetProgress) / mAllNeedDownLoadBytes) * 100);
             }
         }
 
@@ -339,10 +339,10 @@ namespace GameResUpdate
                 if(mFinishDelayOper == false)
                 {
                     mProgressLabel.text = ProgressStr;
-                    mProgressSlider.value = (float)Prograss / 100.0f;
+                    mProgressSlider.value = Prograss / 100.0f;
                     // 完成时更新目前版本信息
                     if(mflag == EUpdateFlag.eUpdateAsset)
-                        SetLableWhitShadow(mCurVersion, "Shadow", FontTextPropertyMgr.GetStr(4500006) + mServerVersionFile.mVersion.ToString());
+                        SetLableWhitShadow(mCurVersion, "Shadow", FontTextPropertyMgr.GetStr(4500006) + mServerVersionFile.mVersion);
                     SetLableWhitShadow(mProgressPrompt, "Shadow", FontTextPropertyMgr.GetStr(4500007));
                     mFinishDelayOper = true;
                 }
@@ -444,7 +444,7 @@ namespace GameResUpdate
                         }
                         SetLableWhitShadow(mProgressPrompt, "Shadow", FontTextPropertyMgr.GetStr(4500004) + mPointStr);
                         mProgressLabel.text = ProgressStr;
-                        mProgressSlider.value = (float)Prograss / 100.0f;
+                        mProgressSlider.value = Prograss / 100.0f;
                     }
                     break;
                 case EUpdateFlag.eUpdateApk:
@@ -453,7 +453,7 @@ namespace GameResUpdate
                 case EUpdateFlag.eDecompressAsset:
                     SetLableWhitShadow(mProgressPrompt, "Shadow", FontTextPropertyMgr.GetStr(4500012));
                     mProgressLabel.text = DecompressPrograss.ToString() + "%";
-                    mProgressSlider.value = (float)DecompressPrograss / 100.0f;
+                    mProgressSlider.value = DecompressPrograss / 100.0f;
                     break;
             }
 
@@ -577,15 +577,15 @@ namespace GameResUpdate
                     MobileGameDemo.PublicInfo.mIOSFake = 1 == System.Convert.ToInt32(mServerVersionFile.mIOSFake);
                     mVersion = mServerVersionFile.mVersion;
                     mflag = CheckVersion(mLocalVersionFile, mServerVersionFile);
-                    SetLableWhitShadow(mNewestVersion, "Shadow", FontTextPropertyMgr.GetStr(4500016) + mServerVersionFile.mVersion.ToString());
-                    SetLableWhitShadow(mCurVersion, "Shadow", FontTextPropertyMgr.GetStr(4500006) + mLocalVersionFile.mVersion.ToString());
+                    SetLableWhitShadow(mNewestVersion, "Shadow", FontTextPropertyMgr.GetStr(4500016) + mServerVersionFile.mVersion);
+                    SetLableWhitShadow(mCurVersion, "Shadow", FontTextPropertyMgr.GetStr(4500006) + mLocalVersionFile.mVersion);
 
                     mCurWWW.Dispose();
                     mCurWWW = null;
 
                     if (mflag == EUpdateFlag.eNotNeedUpdate)
                     {
-                        SetLableWhitShadow(mNewestVersion, "Shadow", FontTextPropertyMgr.GetStr(4500016) + mLocalVersionFile.mVersion.ToString());
+                        SetLableWhitShadow(mNewestVersion, "Shadow", FontTextPropertyMgr.GetStr(4500016) + mLocalVersionFile.mVersion);
                         mComplete = true;
                     }
                     else if (mflag == EUpdateFlag.eUpdateAsset)
@@ -672,7 +672,7 @@ namespace GameResUpdate
         {
             AndroidForceUpdateAddressPropertyMgr androidForceUpdateAddressPropertyMgr = new AndroidForceUpdateAddressPropertyMgr(new MemoryStream(bs));
             string NONE = "NONE";
-            string r = Launcher.callSdkApi<string>("GetSdkInfo", new object[] { });
+            string r = Launcher.callSdkApi<string>("GetSdkInfo");
             Dictionary<string, string> sdkInfoMap = Launcher.SplitStringToDic(r);
             NONE = sdkInfoMap["SdkName"];
 
