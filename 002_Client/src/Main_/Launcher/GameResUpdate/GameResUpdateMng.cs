@@ -10,13 +10,13 @@ namespace GameResUpdate
 {
     public class GameResUpdateMng : MonoBehaviour
     {
-        private const string SZMD5FilePath = ("Client/GameRes/Resources/MD5File.txt");
+        private const string SZMD5FilePath = "Client/GameRes/Resources/MD5File.txt";
         
-        const string SZMD5FileName = ("MD5File.txt");
-        private const string SZMD5TempFilePath = ("Client/GameRes/Resources/MD5TempFile.txt.bytes");
-        private const string SZVersionFile = ("Version.bytes");
-        private const string CheckNetworkConnectionsFile = ("checkNetworkConnections.bytes");
-        private const string UniqueCodeFile = ("UniqueCode.bytes");
+        const string SZMD5FileName = "MD5File.txt";
+        private const string SZMD5TempFilePath = "Client/GameRes/Resources/MD5TempFile.txt.bytes";
+        private const string SZVersionFile = "Version.bytes";
+        private const string CheckNetworkConnectionsFile = "checkNetworkConnections.bytes";
+        private const string UniqueCodeFile = "UniqueCode.bytes";
 
         // about Version.bytesFile
         private string mServerVersionFileIP = string.Empty;
@@ -40,7 +40,7 @@ namespace GameResUpdate
         private int mCurrentDownLoadBytes = 0;
         private bool mComplete = false;
         // 资源的后缀
-        static string mServerFileSuffix = (".bytes");
+        static string mServerFileSuffix = ".bytes";
         private bool mForceTermination = false;
 
         // 如果超过150秒这个字节数还没有发生变化，则需要重新开启下载
@@ -55,9 +55,9 @@ namespace GameResUpdate
         private bool mCountYieldReturnWWW = false;
         private bool mRetring = false;
 
-        public static string mMsgBoxPrefab = ("MsgBox_Laun");
-        public static string mMsgBoxMsg = ("Msg");
-        public static string compressedKey = ("LZAMCompressed");
+        public static string mMsgBoxPrefab = "MsgBox_Laun";
+        public static string mMsgBoxMsg = "Msg";
+        public static string compressedKey = "LZAMCompressed";
 
         public EUpdateFlag mflag;
 
@@ -68,7 +68,7 @@ namespace GameResUpdate
         public HandleFinish mHandleFinish;
         private bool mFinishDelayOper = false;
         private float mDownPointTimeDelta = 0.0f;
-        private string mPointStr = (".  ");
+        private string mPointStr = ".  ";
         private int mDownPointCount = 1;
 
         // 此次下载的覆盖文件的当前进度
@@ -517,7 +517,7 @@ namespace GameResUpdate
             mCurrentDecompressAssetCount = 0;
             mFinishDelayOper = false;
 
-            mPointStr = (".  ");
+            mPointStr = ".  ";
             mDownPointCount = 1;
             mDownPointTimeDelta = 0.0f;
             mCurDownLoadAssetProgress = 0.0f;
@@ -1098,8 +1098,7 @@ namespace GameResUpdate
             string aimFile = string.Format("{0}/{1}", MobileGameDemo.PublicInfo.ClientABsPersistentDataPath, path + mServerFileSuffix);
             if (!File.Exists(aimFile))
             {
-                UnityEngine.Object TextAssetObj = Resources.Load(path);
-                TextAsset ta = TextAssetObj as TextAsset;
+                TextAsset ta = Resources.Load(path) as TextAsset;
                 text = ta.text;
             }
             else
@@ -1134,8 +1133,7 @@ namespace GameResUpdate
             string aimFile = string.Format("{0}/{1}", MobileGameDemo.PublicInfo.ClientABsPersistentDataPath, path + mServerFileSuffix);
             if (!File.Exists(aimFile))
             {
-                UnityEngine.Object TextAssetObj = Resources.Load(path);
-                TextAsset content = TextAssetObj as TextAsset;
+                TextAsset content = Resources.Load(path) as TextAsset;
                 if ( null == content)
                 {
                     mCurError = "load : " + path + " bundleFile error!!!";
