@@ -645,21 +645,21 @@ namespace GameResUpdate
                     }
                     else if (mflag == EUpdateFlag.eUpdateApk)
                     {
-                        string aPKAbsPath = mServerVersionFile.mForceUpdateURL + "?_t=" + Guid.NewGuid().ToString().Replace("-", string.Empty);
-                        List<object> aPKAbsPathParam = new List<object>();
-                        aPKAbsPathParam.Add(aPKAbsPath);
+                        string apkAbsPath = mServerVersionFile.mForceUpdateURL + "?_t=" + Guid.NewGuid().ToString().Replace("-", string.Empty);
+                        List<object> apkAbsPathParam = new List<object>();
+                        apkAbsPathParam.Add(apkAbsPath);
                         mDownLoadForceUpdateFileState = 1;
-                        HandleFinishDownload aPKDown = delegate()
+                        HandleFinishDownload apkDown = delegate()
                             {
                                 mDownLoadForceUpdateFileState = 2;
-                                byte[] aPKBytes = new byte[mCurWWW.bytes.Length];
-                                mCurWWW.bytes.CopyTo(aPKBytes, 0);
+                                byte[] apkBytes = new byte[mCurWWW.bytes.Length];
+                                mCurWWW.bytes.CopyTo(apkBytes, 0);
                                 mCurWWW.Dispose();
                                 mCurWWW = null;
-                                ForceUpdateAPK(aPKBytes);
+                                ForceUpdateAPK(apkBytes);
                             };
-                        aPKAbsPathParam.Add(aPKDown);
-                        StartCoroutine("_downLoad", aPKAbsPathParam);
+                        apkAbsPathParam.Add(apkDown);
+                        StartCoroutine("_downLoad", apkAbsPathParam);
                     }
                 };
             serverVersionParam.Add(serverVersionHandleFinishDown);
@@ -671,12 +671,12 @@ namespace GameResUpdate
         private void ForceUpdateAPK(byte[] bs)
         {
             AndroidForceUpdateAddressPropertyMgr androidForceUpdateAddressPropertyMgr = new AndroidForceUpdateAddressPropertyMgr(new MemoryStream(bs));
-            string NONE = "NONE";
-            string r = Launcher.callSdkApi<string>("GetSdkInfo");
-            Dictionary<string, string> sdkInfoMap = Launcher.SplitStringToDic(r);
-            NONE = sdkInfoMap["SdkName"];
+            string sdkName = "NONE";
+            string sdkInfo = Launcher.callSdkApi<string>("GetSdkInfo");
+            Dictionary<string, string> sdkInfoMap = Launcher.SplitStringToDic(sdkInfo);
+            sdkName = sdkInfoMap["SdkName"];
 
-            mForceUpdateAPKURL = androidForceUpdateAddressPropertyMgr.GetURL(NONE);
+            mForceUpdateAPKURL = androidForceUpdateAddressPropertyMgr.GetURL(sdkName);
             if (mForceUpdateAPKURL != null)
             {
                 mForceUpdateOperState = 1;
