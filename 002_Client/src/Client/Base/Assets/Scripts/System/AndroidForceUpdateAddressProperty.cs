@@ -1,13 +1,13 @@
 public class AndroidForceUpdateAddressProperty
 {
-    public string mSKDName;
+    public string mSDKName;
 
     public string mURL;
 
     public AndroidForceUpdateAddressProperty(string[] items)
     {
         int index = 1;
-        mSKDName = items[index++];
+        mSDKName = items[index++];
         mURL = items[index];
     }
 }

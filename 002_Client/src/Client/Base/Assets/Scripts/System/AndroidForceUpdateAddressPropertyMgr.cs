@@ -18,7 +18,7 @@ public class AndroidForceUpdateAddressPropertyMgr
             if (items.Length > 0 && "#" == items[0])
             {
                 AndroidForceUpdateAddressProperty p = new AndroidForceUpdateAddressProperty(items);
-                propertyCfgList[p.mSKDName] = p;
+                propertyCfgList[p.mSDKName] = p;
             }
         }
         streamReader.Close(); streamReader.Dispose();
