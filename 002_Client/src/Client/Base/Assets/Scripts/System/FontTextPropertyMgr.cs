@@ -22,10 +22,10 @@ public class FontTextPropertyMgr
             mLanguage = data.Split('|')[1];
 			try
 			{
-				string ss = string.Format("{0}/{1}", MobileGameDemo.PublicInfo.ClientUserPersistentDataPath, "user.cfg");
-				if (File.Exists(ss))
+				string userCfgPath = string.Format("{0}/{1}", MobileGameDemo.PublicInfo.ClientUserPersistentDataPath, "user.cfg");
+				if (File.Exists(userCfgPath))
 				{
-					StreamReader sr = new StreamReader(ss);
+					StreamReader sr = new StreamReader(userCfgPath);
 					int i = 1;
 					while (i++ < 12)
 					{
