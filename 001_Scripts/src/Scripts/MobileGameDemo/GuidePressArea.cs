@@ -18,12 +18,12 @@ namespace MobileGameDemo
                     float offsetWight = PressArea1.transform.localPosition.x + (wight / 2) + (windget.width / 2f);
                     float offsetHeight = PressArea1.transform.localPosition.y - (height / 2) + (windget.height / 2f);
 
-                    float param1 = offsetWight / wight;
-                    float param2 = offsetHeight / height;
-                    float param3 = windget.width / wight;
-                    float param4 = windget.height / height;
+                    float offsetXRatio = offsetWight / wight;
+                    float offsetYRatio = offsetHeight / height;
+                    float widthRatio = windget.width / wight;
+                    float heightRatio = windget.height / height;
 
-                    BackTexture.material.SetVector("_EmptyFiled1", new Vector4(param1 - param3, param1, 1.0f + param2 - param4, 1.0f + param2));
+                    BackTexture.material.SetVector("_EmptyFiled1", new Vector4(offsetXRatio - widthRatio, offsetXRatio, 1.0f + offsetYRatio - heightRatio, 1.0f + offsetYRatio));
                 }
                 else
                 {
@@ -38,12 +38,12 @@ namespace MobileGameDemo
                     float offsetWight = PressArea2.transform.localPosition.x + (wight / 2) + (windget.width / 2f);
                     float offsetHeight = PressArea2.transform.localPosition.y - (height / 2) + (windget.height / 2f);
 
-                    float param1 = offsetWight / wight;
-                    float param2 = offsetHeight / height;
-                    float param3 = windget.width / wight;
-                    float param4 = windget.height / height;
+                    float offsetXRatio = offsetWight / wight;
+                    float offsetYRatio = offsetHeight / height;
+                    float widthRatio = windget.width / wight;
+                    float heightRatio = windget.height / height;
 
-                    BackTexture.material.SetVector("_EmptyFiled2", new Vector4(param1 - param3, param1, 1.0f + param2 - param4, 1.0f + param2));
+                    BackTexture.material.SetVector("_EmptyFiled2", new Vector4(offsetXRatio - widthRatio, offsetXRatio, 1.0f + offsetYRatio - heightRatio, 1.0f + offsetYRatio));
                 }
                 else
                 {
