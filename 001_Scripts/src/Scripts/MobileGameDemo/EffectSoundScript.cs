@@ -72,7 +72,7 @@ namespace MobileGameDemo
                 Array.Resize(ref SoundSource, SoundClipLen);
                 for (int i = 0; i < SoundClipLen; i++)
                 {
-                    AudioSource au = base.gameObject.AddComponent<AudioSource>();
+                    AudioSource au = gameObject.AddComponent<AudioSource>();
 					au.clip = SoundClip[i];
                     au.rolloffMode = AudioRolloffMode.Linear;
                     SoundSource[i] = au;
